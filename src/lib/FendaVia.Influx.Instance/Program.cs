@@ -7,7 +7,6 @@ using FendaVia.Influx.ApplicationConfiguration;
 using FendaVia.Influx.Execution.Alarms;
 using FendaVia.Influx.Em2sExtensions.TimeSeries;
 using FendaVia.Influx.Security;
-using FendaVia.Influx.Users;
 using FendaVia.Em2s;
 using FendaVia.Em2s.Alarms;
 using FendaVia.Em2s.Execution;

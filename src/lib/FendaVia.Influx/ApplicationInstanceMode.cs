@@ -1,0 +1,7 @@
+namespace FendaVia.Influx
+{
+    public enum ApplicationInstanceMode
+    {
+        InfluxInstance
+    }
+}

@@ -1,0 +1,8 @@
+using FendaVia.Em2s.Alarms;
+
+namespace FendaVia.Influx.Execution.Alarms
+{
+    public class UDAlarmRepositoryFactory : IAlarmRepositoryFactory
+    {
+    }
+}

@@ -1,0 +1,12 @@
+using System;
+
+namespace FendaVia.Influx
+{
+    public class NotFoundException : Exception
+    {
+        public NotFoundException(string message)
+            : base(message)
+        {
+        }
+    }
+}
