@@ -53,15 +53,17 @@ namespace FendaVia.Em2s.Runtime
 
         public Em2sRuntimeOptions ConfigureTimeSeriesRepository(Action<TimeSeriesRepositoryBuilder> configure)
         {
-            var builder = new TimeSeriesRepositoryBuilder();
-            configure(builder);
-            Services.AddSingleton(builder);
-            return this;
+            return ConfigureRepository(configure);
         }
 
         public Em2sRuntimeOptions ConfigureForecastTimeSeriesRepository(Action<ForecastTimeSeriesRepositoryBuilder> configure)
         {
-            var builder = new ForecastTimeSeriesRepositoryBuilder();
+            return ConfigureRepository(configure);
+        }
+
+        private Em2sRuntimeOptions ConfigureRepository<TBuilder>(Action<TBuilder> configure) where TBuilder : class, new()
+        {
+            var builder = new TBuilder();
             configure(builder);
             Services.AddSingleton(builder);
             return this;
