@@ -28,6 +28,10 @@ namespace FendaVia.Influx.Instance.Tests
 
             Assert.True(context.User.Identity.IsAuthenticated);
             Assert.Equal(token, host.Services.GetRequiredService<ITokenManagerService>().GetCurrentRawToken());
+
+            string nextToken = TestInstance.CreateToken("http://localhost:5000");
+            await host.SendAsync(nextToken);
+            Assert.Equal(nextToken, host.Services.GetRequiredService<ITokenManagerService>().GetCurrentRawToken());
         }
 
         [Theory]

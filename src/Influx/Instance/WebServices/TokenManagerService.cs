@@ -36,7 +36,7 @@ namespace FendaVia.Influx.Instance.WebServices
         {
             string rawToken = string.Empty;
 
-            if (!memoryCache.TryGetValue(TokenCache, out rawToken))
+            if (!memoryCache.TryGetValue(TokenCache, out rawToken) || rawToken != token)
             {
                 var cacheEntryOptions = new MemoryCacheEntryOptions()
                         .SetSlidingExpiration(cacheDuration);
