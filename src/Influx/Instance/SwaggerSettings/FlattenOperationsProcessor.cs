@@ -11,7 +11,7 @@ namespace FendaVia.Influx.Instance
         {
             OpenApiOperation operation = context.OperationDescription.Operation;
 
-            operation.OperationId = char.ToLowerInvariant(context.MethodInfo.Name[0]) + context.MethodInfo.Name.Substring(1) ?? "";
+            operation.OperationId = char.ToLowerInvariant(context.MethodInfo.Name[0]) + context.MethodInfo.Name.Substring(1);
 
             return true;
         }
