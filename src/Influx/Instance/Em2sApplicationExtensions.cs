@@ -12,7 +12,7 @@ namespace FendaVia.Influx.Instance
         {
             assembly.GetTypes().ForEach(type =>
             {
-                var fields = type.GetFields(BindingFlags.Static | BindingFlags.GetProperty | BindingFlags.NonPublic | BindingFlags.Public)
+                var fields = type.GetFields(BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public)
                     .Where(a => a.FieldType == typeof(TraceSource))
                     .ToDictionary(f => f.Name,
                         f => f.GetValue(null) as TraceSource);
