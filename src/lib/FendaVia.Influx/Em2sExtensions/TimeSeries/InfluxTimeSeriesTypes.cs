@@ -1,4 +1,4 @@
-// The Influx implementations that Program hands to the Em2s runtime; the first commit calls none of their members.
+// The Influx implementations that Program hands to the Em2s runtime; the instance calls none of their members.
 namespace FendaVia.Influx.Em2sExtensions.TimeSeries
 {
     public class InfluxTimeSeriesManager
